@@ -123,7 +123,7 @@ public class UIController : MonoBehaviour {
   }
 
   public void UpdateUnitTooltip() {
-    if (gameManager.moveState == GameUnitMoveStateEnum.UnitSelection && gameManager.highlightedUnit != null) {
+    if (gameManager.moveState == PlayerMoveStateEnum.UnitSelection && gameManager.highlightedUnit != null) {
       if (gameManager.currentPlayer == PlayerEnum.Player1) {
         uiPlayerOneUnitInfoPane.SetActive (true);
         uiPlayerTwoUnitInfoPane.SetActive (false);

@@ -1,0 +1,33 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The tests share the engine's static world, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// Runs the example's scenes with the stand-in's player loop, as examples/Player does.
+static class Frames
+{
+    public static void Begin() => PlayerLoop.Begin(Scenes.BuildOrder);
+
+    /// One frame with these keys held, then one with none, so that the next press is new.
+    public static void Press(params string[] keys)
+    {
+        PlayerLoop.Frame(keys);
+        PlayerLoop.Frame();
+    }
+
+    public static void Run(int frames)
+    {
+        for (var i = 0; i < frames; i++) PlayerLoop.Frame();
+    }
+
+    public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+    public static string Played()
+    {
+        var played = string.Join(",", AudioSource.played);
+        AudioSource.played.Clear();
+        return played;
+    }
+}
