@@ -22,6 +22,29 @@ static class Frames
         for (var i = 0; i < frames; i++) PlayerLoop.Frame();
     }
 
+    /// From the main menu, New Game: TestLevel is loaded and started.
+    public static GameManager StartGame()
+    {
+        Begin();
+        PlayerLoop.Frame();
+        Press("Return");
+        PlayerLoop.Frame();
+        AudioSource.played.Clear();
+        return Find<GameManager>();
+    }
+
+    /// Presses each key in turn, then Return, and runs the frames that the move takes.
+    public static void Move(params string[] keys)
+    {
+        foreach (var key in keys) Press(key);
+        Press("Return");
+        Run(2);
+    }
+
+    /// The board as the example prints it, top row first.
+    public static string[] Board() =>
+        Program.Render().Split('\n').Take(Find<GameBoard>().BoardLayout.Length).Select(l => l.TrimEnd()).ToArray();
+
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
     public static string Played()
