@@ -31,6 +31,7 @@ public class GameBoard : MonoBehaviour {
 	public Material playerTwoMaterial;
 
 	public  HexTileTypeEnum[][] BoardLayout;
+	public bool hideVoidTiles;
 
 	Dictionary<Vector2, HexTile> hexes;
 
@@ -558,6 +559,7 @@ public class GameBoard : MonoBehaviour {
 				newHex.transform.position = pos;
 				
 				newHex.transform.parent = hexContainer.transform;
+				newHex.SetActive(!(hideVoidTiles && layout[y][x] == HexTileTypeEnum.Void));
 				
 				newHex.AddComponent("HexTile");
 				

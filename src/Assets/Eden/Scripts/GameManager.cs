@@ -142,6 +142,7 @@ public class GameManager : MonoBehaviour
         victoryAmount = levelData.victoryPercentage;
         victoryTurnsRequired = levelData.turnsHeld;
 
+        gameBoard.hideVoidTiles = levelData.hideVoidTiles;
         gameBoard.SetupLevel(levelData.tileMap);
         SetHighlightedUnit(FindHighlightedUnit());
         CacheUnitSelectionOrder();
