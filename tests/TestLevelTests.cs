@@ -79,13 +79,19 @@ public class TestLevelTests
         Assert.Equal(PlayerMoveStateEnum.UnitSelection, game.moveState);
     }
 
-    [Fact]
-    public void EachUnitTypeClaimsItsTilesAndTheCountsAndTheBarFollow()
+    static GameManager OpeningMoves()
     {
-        Frames.StartGame();
+        var game = Frames.StartGame();
         Frames.Move("LeftArrow", "LeftArrow", "Return"); // Spyware (1,0) to (2,1) over (1,1)
         Frames.Move("RightArrow", "Return");            // Malware (4,0) to (4,1)
         Frames.Move("Return");                          // player 2's Trojan (3,4) to (2,3)
+        return game;
+    }
+
+    [Fact]
+    public void EachUnitTypeClaimsItsTilesAndTheCountsAndTheBarFollow()
+    {
+        OpeningMoves();
         Assert.Equal(new[]
         {
             " #     s2S  [s2M]  s     s2M   s2S   #",
@@ -125,11 +131,8 @@ public class TestLevelTests
     [Fact]
     public void MovingOntoAnEnemyTakesItsLastClaimedTilesAndSendsItToItsSpawn()
     {
-        var game = Frames.StartGame();
-        Frames.Move("LeftArrow", "LeftArrow", "Return"); // Spyware (1,0) to (2,1)
-        Frames.Move("RightArrow", "Return");            // Malware (4,0) to (4,1)
-        Frames.Move("Return");                          // player 2's Trojan to (2,3), claiming around it
-        Frames.Move("RightArrow", "Return");            // player 2's Malware (4,4) to (4,3)
+        var game = OpeningMoves();
+        Frames.Move("RightArrow", "Return"); // player 2's Malware (4,4) to (4,3)
         var trojan = game.gameBoard.playerTwoCenterUnit;
         Frames.Played();
         Frames.Move("LeftArrow", "LeftArrow", "Return", "UpArrow"); // the Spyware onto the Trojan

@@ -117,7 +117,7 @@ namespace UnityEngine
         public static int height => 720;
     }
 
-    public enum KeyCode { None, Return, KeypadEnter, Space, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, A, D, S, W, F12, RightControl }
+    public enum KeyCode { Return, KeypadEnter, Space, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, A, D, S, W, F12, RightControl }
 
     /// Unity's default Input Manager: keys, the Submit and Cancel buttons and the
     /// Horizontal and Vertical axes (-1, 0 or 1).
