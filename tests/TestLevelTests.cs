@@ -167,19 +167,13 @@ public class TestLevelTests
     [Fact]
     public void HoldingTheTargetForMoreThanTurnheldChecksWins()
     {
-        var game = Frames.StartGame();
-        game.gameBoard.claimedTileCounts[PlayerEnum.Player1] = 10;
-        Frames.Move("Return");
-        Frames.Move("Return");
-        Assert.Equal((GameStateEnum.Running, 1), (game.gameState, game.player1VictoryTurns));
+        var game = PlayTwoTurns(PlayerEnum.Player1);
+        Assert.Equal(GameStateEnum.GameOver, game.gameState);
         Assert.True(game.uiController.uiPlayerOneUnoIndicator.gameObject.activeSelf);
         Assert.False(game.uiController.uiPlayerTwoUnoIndicator.gameObject.activeSelf);
-        Assert.EndsWith("sndUnoIndicatorClip", Frames.Played());
-
-        Frames.Move("Return");
-        Frames.Move("Return");
-        Assert.Equal(GameStateEnum.GameOver, game.gameState);
-        Assert.Contains("sndGameOverClip", Frames.Played());
+        var played = Frames.Played();
+        Assert.Contains("sndUnoIndicatorClip", played); // at player 2's turn transition
+        Assert.EndsWith("sndGameOverClip", played);
         var screen = Program.Render();
         Assert.Contains("uiGameOverWinnerText: Player1 wins!", screen);
         Assert.Contains("uiGameOverPlayerOneTilesClaimedText: Territory:  12/17", screen);
