@@ -79,6 +79,21 @@ public class TestLevelTests
         Assert.Equal(PlayerMoveStateEnum.UnitSelection, game.moveState);
     }
 
+    [Fact]
+    public void ADirectionWithNoOtherReachableTileKeepsTheSelectorOnTheUnitsOneTile()
+    {
+        var game = Frames.StartGame();
+        var trojan = game.highlightedUnit;
+        Frames.Press("Return");
+        Frames.Press("LeftArrow");
+        Frames.Press("UpArrow");
+        Assert.Equal(new Vector2(2, 1), game.gameBoard.tileSelectorHex.offsetPosition);
+        Frames.Press("Return");
+        Frames.Run(3);
+        Assert.Equal(new Vector2(2, 1), trojan.position);
+        Assert.Contains("uiPlayerOneTilesClaimedText: 4/8", Program.Render());
+    }
+
     static GameManager OpeningMoves()
     {
         var game = Frames.StartGame();

@@ -587,7 +587,7 @@ public class GameManager : MonoBehaviour
 
                 Debug.Log("Unit is blocked");
             }
-            else if (newPos == null)
+            else if (newPos == null && !force)
             {
                 SelectTileByDirection(Direction.None, true);
             }
