@@ -88,8 +88,7 @@ public class TestLevelTests
         Frames.Press("LeftArrow");
         Frames.Press("UpArrow");
         Assert.Equal(new Vector2(2, 1), game.gameBoard.tileSelectorHex.offsetPosition);
-        Frames.Press("Return");
-        Frames.Run(3);
+        Frames.Move();
         Assert.Equal(new Vector2(2, 1), trojan.position);
         Assert.Contains("uiPlayerOneTilesClaimedText: 4/8", Program.Render());
     }
