@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -44,6 +46,25 @@ static class Frames
     /// The board as the example prints it, top row first.
     public static string[] Board() =>
         Program.Render().Split('\n').Take(Find<GameBoard>().BoardLayout.Length).Select(l => l.TrimEnd()).ToArray();
+
+    /// Runs examples/Player with the level name on its command line, as a person starts it, types
+    /// the input's lines, checks that it ends well and returns its last screen.
+    public static string[] PlayLevel(string level, string input, string culture = null)
+    {
+        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(System.AppContext.BaseDirectory, "Player.dll")}\" {level}")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+        };
+        if (culture != null) start.Environment["LC_ALL"] = culture;
+        using var player = Process.Start(start);
+        player.StandardInput.Write(input);
+        player.StandardInput.Close();
+        var lastScreen = player.StandardOutput.ReadToEnd().Split("== frame").Last().Split('\n');
+        player.WaitForExit();
+        Assert.Equal(0, player.ExitCode);
+        return lastScreen;
+    }
 
     public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 

@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -9,17 +6,7 @@ public class HideVoidTilesTests
     [Fact]
     public void ALevelThatHidesItsVoidTilesShowsThemBlankAndAMoveStillPlays()
     {
-        // examples/Player with the level name on its command line, as a person starts it.
-        var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Player.dll")}\" HideVoid")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-        };
-        using var player = Process.Start(start);
-        player.StandardInput.Write("Return\n\n\n\nReturn\n\nReturn\n\n\n\n");
-        player.StandardInput.Close();
-        var lastScreen = player.StandardOutput.ReadToEnd().Split("== frame").Last().Split('\n');
-        player.WaitForExit();
+        var lastScreen = Frames.PlayLevel("HideVoid", "Return\n\n\n\nReturn\n\nReturn\n\n\n\n");
 
         Assert.Equal(new[]
         {
@@ -28,5 +15,13 @@ public class HideVoidTilesTests
             "       s1S  [s1M]  s     s1M   s1S",
         }, lastScreen.Skip(1).Take(3).Select(l => l.TrimEnd()));
         Assert.Contains("uiLevelNameText: Level: Hidden Void", lastScreen);
+    }
+
+    [Fact]
+    public void ADottedVictoryPercentageReadsTheSameWhereTheDecimalSeparatorIsAComma()
+    {
+        var lastScreen = Frames.PlayLevel("Boxed", "Return\n\n\n", "de_DE.UTF-8");
+
+        Assert.Contains("uiVictoryControlAmountText: Control     3  tiles  to  win / 6  unclaimed  tiles  left!", lastScreen);
     }
 }

@@ -48,11 +48,14 @@ public class TestLevelTests
         {
             " #     s2S   s2M   s2T   s2M   s2S   #",
             "    .     .     .     #     .     .     .",
-            " .     #    (.  )  .     .     #     .",
+            "(.  )  #    (.  )  .     .     #     .", // (0,2) lies next to (0,1)
             "   (.  ) (.  ) [.  ]  #     .     .     .",
             " #     s1S   s1M   s1T   s1M   s1S   #",
         }, Frames.Board());
         Assert.Equal(2, board.tileSelectorLine.transform.childCount);
+        board.DrawLine(spyware.position, spyware.position); // no path to its own tile: no line
+        Frames.Run(1);
+        Assert.Equal(0, board.tileSelectorLine.transform.childCount);
 
         Frames.Press("UpArrow");
         Assert.Equal(new Vector2(2, 2), board.tileSelectorHex.offsetPosition);
@@ -77,6 +80,15 @@ public class TestLevelTests
         Assert.True(trojan.isBlocked);
         Assert.Equal(GameUnitTypeEnum.Malware, game.highlightedUnit.unitType);
         Assert.Equal(PlayerMoveStateEnum.UnitSelection, game.moveState);
+    }
+
+    [Fact]
+    public void WhenEveryUnitLeftIsBlockedNoneIsHighlightedAndInputStillRuns()
+    {
+        // Boxed: player 1's units stand between void tiles, so each one is blocked when selected.
+        var lastScreen = Frames.PlayLevel("Boxed", "Return\n\n" + string.Concat(Enumerable.Repeat("Return\n\n", 6)) + "LeftArrow\n\n");
+        Assert.Contains(" #     s1S   s1M   s1T  [s1M]  s1S   #", lastScreen.Select(l => l.TrimEnd()));
+        Assert.DoesNotContain(lastScreen, l => l.StartsWith("uiPlayerOneUnitInfoName"));
     }
 
     [Fact]

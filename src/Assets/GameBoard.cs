@@ -346,11 +346,11 @@ public class GameBoard : MonoBehaviour {
 			{
 				if( x > 0)	AddGraphNeighbour(x, y, HexDirections.Left);
 				if(x < maxCol-1) AddGraphNeighbour(x, y, HexDirections.Right);
-				if( x > 0 && y > 0) AddGraphNeighbour(x, y, HexDirections.TopLeft);
-				if( x < maxCol-1 && y > 0) AddGraphNeighbour(x, y, HexDirections.TopRight);
+				if( (x > 0 || y % 2 == 1) && y > 0) AddGraphNeighbour(x, y, HexDirections.TopLeft);
+				if( (x < maxCol-1 || y % 2 == 0) && y > 0) AddGraphNeighbour(x, y, HexDirections.TopRight);
 
-				if( x > 0 && y < BoardLayout.Length - 1) AddGraphNeighbour(x, y, HexDirections.BottomLeft);
-				if( x < maxCol-1 && y < BoardLayout.Length - 1) AddGraphNeighbour(x, y, HexDirections.BottomRight);
+				if( (x > 0 || y % 2 == 1) && y < BoardLayout.Length - 1) AddGraphNeighbour(x, y, HexDirections.BottomLeft);
+				if( (x < maxCol-1 || y % 2 == 0) && y < BoardLayout.Length - 1) AddGraphNeighbour(x, y, HexDirections.BottomRight);
 			}
 		}
 	
@@ -1209,6 +1209,9 @@ public class GameBoard : MonoBehaviour {
 		ClearLine();
 
 		GeneratePathTo(fromPos, toPos);
+
+		if(currentPath == null)
+			return;
 
 		for(int i = 0; i < currentPath.Count-1; i++)
 		{

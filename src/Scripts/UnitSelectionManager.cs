@@ -28,7 +28,6 @@ public class UnitSelectionManager : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-    Application.LoadLevel("TestLevel");
     currentPlayer = PlayerEnum.Player1;
     InputHelper.ThrottleInput = true;
 

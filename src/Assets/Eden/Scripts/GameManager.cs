@@ -184,7 +184,7 @@ public class GameManager : MonoBehaviour
 
             if (lines[i].ToLower().StartsWith("victorypct="))
             {
-                ld.victoryPercentage = float.Parse(lines[i].ToLower().Replace("victorypct=", string.Empty).Trim());
+                ld.victoryPercentage = float.Parse(lines[i].ToLower().Replace("victorypct=", string.Empty).Trim(), System.Globalization.CultureInfo.InvariantCulture);
 
                 lines.RemoveAt(i);
                 continue;
@@ -605,7 +605,7 @@ public class GameManager : MonoBehaviour
             currentUnitIndex = Mathf.Clamp(currentUnitIndex, 0, playerUnits.Count - 1);
         }
 
-        SetHighlightedUnit(playerUnits[currentUnitIndex]);
+        SetHighlightedUnit(playerUnits.Count > 0 ? playerUnits[currentUnitIndex] : null);
     }
 
     /// <summary>
