@@ -81,7 +81,7 @@ public class UIController : MonoBehaviour {
   public void UpdateUI () {
     uiLevelNameText.text = "Level: " + gameManager.levelData.levelName;
 
-    int victoryArgetTileCount = Mathf.FloorToInt (gameManager.gameBoard.claimableTileCount * gameManager.victoryAmount);
+    int victoryTargetTileCount = Mathf.FloorToInt (gameManager.gameBoard.claimableTileCount * gameManager.victoryAmount);
     int neutralTileCount = gameManager.gameBoard.claimableTileCount - (gameManager.gameBoard.claimedTileCounts [PlayerEnum.Player1] + gameManager.gameBoard.claimedTileCounts [PlayerEnum.Player2]);
 
     if (gameManager.currentPlayer == PlayerEnum.Player1) {
@@ -103,9 +103,9 @@ public class UIController : MonoBehaviour {
     uiPlayerOneNameText.text = "Player 1";
     uiPlayerTwoNameText.text = "Player 2";
 
-    uiPlayerOneTilesClaimedText.text = gameManager.gameBoard.claimedTileCounts [PlayerEnum.Player1] + "/" + victoryArgetTileCount;
-    uiPlayerTwoTilesClaimedText.text = gameManager.gameBoard.claimedTileCounts [PlayerEnum.Player2] + "/" + victoryArgetTileCount;
-    uiVictoryControlAmountText.text = "Control     <Color=\"lime\">" + victoryArgetTileCount + "</Color>  tiles  to  win\n<Color=\"yellow\">" + neutralTileCount + "</Color>  unclaimed  tiles  left!";
+    uiPlayerOneTilesClaimedText.text = gameManager.gameBoard.claimedTileCounts [PlayerEnum.Player1] + "/" + victoryTargetTileCount;
+    uiPlayerTwoTilesClaimedText.text = gameManager.gameBoard.claimedTileCounts [PlayerEnum.Player2] + "/" + victoryTargetTileCount;
+    uiVictoryControlAmountText.text = "Control     <Color=\"lime\">" + victoryTargetTileCount + "</Color>  tiles  to  win\n<Color=\"yellow\">" + neutralTileCount + "</Color>  unclaimed  tiles  left!";
 
     // UNO Indicators
     uiPlayerOneUnoIndicator.gameObject.SetActive (gameManager.IsNearVictory (PlayerEnum.Player1));
