@@ -121,7 +121,7 @@ public class GameBoard : MonoBehaviour {
 
 		hexTileHeight = hexTileRadius * 2;
 		hexRowHeight = (1.5f * hexTileRadius);
-		hexTileHalfWidth = (float)Mathf.Sqrt(hexTileRadius*hexTileRadius - (hexTileRadius/2 * (hexTileRadius/2)));
+		hexTileHalfWidth = Mathf.Sqrt(hexTileRadius*hexTileRadius - (hexTileRadius/2 * (hexTileRadius/2)));
 
 	
 		hexTileWidth = 2f*hexTileHalfWidth;
@@ -371,7 +371,7 @@ public class GameBoard : MonoBehaviour {
 		y = Mathf.Clamp(y, 0, BoardLayout.Length-1);
 		x = Mathf.Clamp(x, 0, BoardLayout[y].Length-1);
 		
-		tileSelectorHex.offsetPosition = new Vector2((float)x, (float)y);
+		tileSelectorHex.offsetPosition = new Vector2(x, y);
 		
 
 
@@ -696,7 +696,7 @@ public class GameBoard : MonoBehaviour {
 			}
 		}
 		
-		return (Vector2)new Vector3(col, row);
+		return new Vector2(col, row);
 	}
 
 	Vector3 HexPositionToWorldPosition(Vector2 hexCoords)
@@ -704,7 +704,7 @@ public class GameBoard : MonoBehaviour {
 
 		float xPos = (hexCoords.x * hexTileWidth) + (((int)hexCoords.y & 1) * hexTileWidth / 2);
 	
-		float yPos = (float)(hexCoords.y * 1.5f * hexTileRadius);
+		float yPos = hexCoords.y * 1.5f * hexTileRadius;
 
 		return new Vector3(xPos, 0, yPos);
 	}
@@ -786,7 +786,7 @@ public class GameBoard : MonoBehaviour {
 		
 
 
-		unit.position = new Vector2((float)x,(float)y);
+		unit.position = new Vector2(x, y);
 
 		unit.transform.position = HexPositionToWorldPosition(unit.position) + unitPlacementOnTile;
 	}
@@ -1020,7 +1020,7 @@ public class GameBoard : MonoBehaviour {
 
 	public HexTile GetHexTile(Node n)
 	{
-		return GetHexTile(new Vector2((float)n.x, (float)n.y));
+		return GetHexTile(new Vector2(n.x, n.y));
 	}
 
 	public HexTile GetHexTile(Vector2 pos)
@@ -1032,7 +1032,7 @@ public class GameBoard : MonoBehaviour {
 
 	public HexTile GetHexTile(int x, int y)
 	{
-		return GetHexTile(new Vector2((float)x, (float)y));
+		return GetHexTile(new Vector2(x, y));
 	}
 
 
@@ -1159,7 +1159,7 @@ public class GameBoard : MonoBehaviour {
 
 	public void ClaimTile(int x, int y)
 	{
-		ClaimTile(new Vector2((float)x, (float)y));
+		ClaimTile(new Vector2(x, y));
 	}
 
 	public Node GetCenterNode()

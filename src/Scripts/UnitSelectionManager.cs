@@ -60,7 +60,7 @@ public class UnitSelectionManager : MonoBehaviour {
       GameObject unit = UnitSelectorUnits [i];
       unit.transform.position = new Vector3 (unit.transform.position.x, unit.transform.position.y, i == currentUnitIndex ? UNIT_SELECTOR_FORWARD_Z : UNIT_SELECTOR_NORMAL_Z);
 
-      Renderer renderer = unit.GetComponent<Renderer>() as Renderer;
+      Renderer renderer = unit.GetComponent<Renderer>();
       if (renderer) {
         renderer.material.color = i == currentUnitIndex ? SelectedUnitColor : Color.white;
       }
