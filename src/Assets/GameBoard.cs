@@ -163,8 +163,7 @@ public class GameBoard : MonoBehaviour {
 
 	void RepositionCamera()
 	{
-		Bounds bounds;
-		bounds = new Bounds();
+		Bounds bounds = new Bounds();
 
 		foreach(Renderer r in hexContainer.GetComponentsInChildren<Renderer>())
 		{
@@ -1025,9 +1024,7 @@ public class GameBoard : MonoBehaviour {
 
 	public HexTile GetHexTile(Vector2 pos)
 	{
-		HexTile tile = hexes[pos];
-
-		return tile;
+		return hexes[pos];
 	}
 
 	public HexTile GetHexTile(int x, int y)
@@ -1094,8 +1091,6 @@ public class GameBoard : MonoBehaviour {
 	void RestoreNodeBorderColor(Node n)
 	{		
 		hexes[n.ToVector2()].SetBorderColor(tileColorClaimableBorder);
-
-		return;
 	}
 
 

@@ -42,12 +42,10 @@ public class HexTile : MonoBehaviour
 
     public static float DistanceTo(HexTile hta, HexTile htb)
     {
-        float distance = 0f;
         Vector3 aLoc = hta.CubePosition();
         Vector3 bLoc = htb.CubePosition();
 
-        distance = (Mathf.Abs(aLoc.x - bLoc.x) + Mathf.Abs(aLoc.y - bLoc.y) + Mathf.Abs(aLoc.z - bLoc.z)) / 2f;
-        return distance;
+        return (Mathf.Abs(aLoc.x - bLoc.x) + Mathf.Abs(aLoc.y - bLoc.y) + Mathf.Abs(aLoc.z - bLoc.z)) / 2f;
     }
 
     public float DistanceTo(HexTile ht)
