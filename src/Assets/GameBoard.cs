@@ -625,7 +625,7 @@ public class GameBoard : MonoBehaviour {
 		float modX = Mathf.Abs(fullPosX % hexTileWidth);
 		float modY = Mathf.Abs(fullPosY % hexRowHeight);
 		
-		bool isOddRow = (originRow % 2 == 0);
+		bool isEvenRow = (originRow % 2 == 0);
 		
 		
 		float slopeModifier = hexExtraHeight / hexTileHalfWidth;
@@ -635,7 +635,7 @@ public class GameBoard : MonoBehaviour {
 		int col = originCol;
 		
 		
-		if(isOddRow)
+		if(isEvenRow)
 		{
 			row = originRow;
 			col = originCol;
